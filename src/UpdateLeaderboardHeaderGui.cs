@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty component with no behaviour.
+/// </summary>
+public class UpdateLeaderboardHeaderGui : MonoBehaviour {
+}
