@@ -119,7 +119,7 @@ public class EquipmentButtonBehavior : MonoBehaviour {
 		localItemCooldown = argItem.itemCooldown;
 		// Hard mode always hides the button, whatever item is equipped.
 		if(localGameMode != GameManager.GameMode.Hard){
-			if(localItemType == GameManager.StoreItemType.Empty){
+			if(localItemType == GameManager.StoreItemType.None){
 				NGUITools.SetActive(gameObject, false);
 			} else {
 				NGUITools.SetActive(gameObject, true);

@@ -1182,6 +1182,23 @@ rateGameReminderCount={20}",
             // mode is reset to Normal only after this call.
             SendSetScoreRequest ();
 
+            // The finished run also goes to the score board of its mode and to the coin board.
+            UploadScoreRecord upload;
+            upload.userName = playerRecord.userName;
+            upload.uniqueID = playerRecord.uniqueID;
+            upload.earnedCoins = currentScoreRecord.coins;
+            upload.coins = playerRecord.currentCoins;
+            upload.score = currentScoreRecord.score;
+            upload.closeCallsThisGame = currentScoreRecord.closeCalls;
+            upload.totalCloseCalls = playerRecord.totalCloseCalls;
+            upload.totalDistance = playerRecord.totalDistance;
+            upload.platform = playerRecord.versionInfo;
+            upload.leaderboard = currentScoreRecord.mode;
+            upload.gamesPlayed = TotalGamesPlayed ();
+            upload.playerLevel = playerRecord.playerLevel;
+            upload.playerDistMult = playerRecord.playerDistMult;
+            Messenger.Broadcast<UploadScoreRecord> ("UploadHighScore", upload);
+
             // always reset back to normal mode
             currentScoreRecord.mode = GameManager.GameMode.Normal;
             Messenger.Broadcast<GameManager.GameMode> ("GameMode", currentScoreRecord.mode);

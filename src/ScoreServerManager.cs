@@ -488,11 +488,11 @@ public class ScoreServerManager : MonoBehaviour {
 		string scoreRange = startingRank.ToString () + "," + numOfScores.ToString ();
 		
 		/* 
-		 * If the request is for high score based display 
+		 * If the request is for the player's rank display 
 		 * Then we need to pull the player rank and display
 		 * based on that.
 		 */
-		if ((int)argRequest.leaderboardRecord.type == (int)GameManager.LeaderboardType.HighScores) {		   
+		if ((int)argRequest.leaderboardRecord.type == (int)GameManager.LeaderboardType.YourRank) {		   
 
 			/* In this case we need to get the player rank dictionary */
 			yield return StartCoroutine(GetPlayerRank(argRequest));

@@ -16,7 +16,7 @@ public class UserRemindersPanelBehavior : MonoBehaviour
 	/// </summary>
 	private void OnShowReminderPanel(GameManager.PlayerRecord argRec)
 	{
-		if((argRec.playerRatedGame == GameManager.PlayerRatedGame.NoAnswer) && (argRec.rateGameReminderCount > countThreshold))
+		if((argRec.playerRatedGame == GameManager.PlayerRatedGame.No) && (argRec.rateGameReminderCount > countThreshold))
 		{
 			NGUITools.SetActive(gameObject, true);
 		}
