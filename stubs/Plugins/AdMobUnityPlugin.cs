@@ -3,10 +3,10 @@ using System;
 
 public static class AdMobUnityPlugin
 {
-	public static string banner { get; private set; }
-	public static string position { get; private set; }
-	public static bool shown { get; private set; }
-	public static bool stopped { get; private set; }
+	public static string banner { get; internal set; }
+	public static string position { get; internal set; }
+	public static bool shown { get; internal set; }
+	public static bool stopped { get; internal set; }
 
 	public static void SetBanner(string argBanner) { banner = argBanner; Console.WriteLine("[Ads] banner " + argBanner); }
 	public static void SetPosition(string argHorizontal, string argVertical) {

@@ -144,7 +144,7 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string loadedLevelName { get; internal set; }
 		// Set by Quit: the host ends its run.
-		public static bool hasQuit { get; private set; }
+		public static bool hasQuit { get; internal set; }
 		public static void LoadLevel(string argName) { Runtime.LoadLevel(argName); }
 		// The phone would open the link; here it is printed.
 		public static void OpenURL(string argUrl) { Console.WriteLine("[OpenURL] " + argUrl); }

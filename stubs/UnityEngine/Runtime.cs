@@ -45,6 +45,16 @@ namespace UnityEngine
 		internal const float fixedStep = 0.02f;
 		internal static int frameCount;
 
+		// For the tests: forgets every object, pending call and the clock, as a new run of the game.
+		internal static void Reset() {
+			foreach (GameObject go in objects) go.destroyed = true;
+			objects.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear();
+			pendingLevel = null; fixedTime = 0;
+			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.timeScale = 1;
+			Application.hasQuit = false;
+			PlayerPrefs.Reload();
+		}
+
 		internal static IEnumerable<MonoBehaviour> Behaviours() {
 			foreach (GameObject go in objects.ToArray()) {
 				if (!go.activeInHierarchy) continue;

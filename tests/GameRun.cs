@@ -1,0 +1,89 @@
+// Test helper: a fresh run of the game (engine, Messenger, GameManager, PlayerPrefs file, ads,
+// billing) per test, the score service stand-in on a free loopback port behind http_proxy, and the
+// example's own input commands to drive it.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class GameRun
+{
+	public static readonly int Port;
+	public static ScoreService Service;
+
+	static GameRun() {
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
+		Environment.SetEnvironmentVariable("no_proxy", "");
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Scenes.Register();
+	}
+
+	// A new install: no saved prefs (unless argKeepPrefs), a new score service (or none).
+	public static void Fresh(bool argService = true, bool argKeepPrefs = false) {
+		string prefs = Path.Combine(Path.GetTempPath(), "bombs-tests-prefs.txt");
+		if (!argKeepPrefs && File.Exists(prefs)) File.Delete(prefs);
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+		Runtime.Reset();
+		Messenger.Cleanup();
+		typeof(GameManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		AdMobUnityPlugin.banner = null;
+		AdMobUnityPlugin.shown = AdMobUnityPlugin.stopped = false;
+		AndroidPurchases.purchased = false;
+		if (Service != null) Service.Stop();
+		Service = null;
+		if (argService) {
+			Service = new ScoreService();
+			Service.Start(Port);
+		}
+		UnityEngine.Random.seed = 7;
+	}
+
+	// Loads a scene and waits argSeconds of game time.
+	public static void Load(string argScene, float argSeconds) {
+		Application.LoadLevel(argScene);
+		Wait(argSeconds);
+	}
+
+	// Main, past the loading screen, with a player named argName on the main menu.
+	public static void MainMenu(string argName = "Bobby") {
+		Load("Main", 3.2f);
+		Do("type First Time Input " + argName, "wait 0.5", "tap Help Back Button", "wait 0.5");
+	}
+
+	public static string Do(params string[] argLines) {
+		string said = "";
+		foreach (string line in argLines) said += Program.Execute(line);
+		return said;
+	}
+
+	public static void Wait(float argSeconds) { Do("wait " + argSeconds.ToString(CultureInfo.InvariantCulture)); }
+
+	public static GameObject Find(string argName) {
+		GameObject go = GameObject.Find(argName);
+		Assert.True(go != null, "no active object " + argName);
+		return go;
+	}
+
+	public static string Label(string argName) { return Find(argName).GetComponent<UILabel>().text; }
+
+	public static T Get<T>(string argName) where T : Component { return Find(argName).GetComponent<T>(); }
+
+	// Captures what the game prints while argAction runs.
+	public static string Output(Action argAction) {
+		TextWriter old = Console.Out;
+		StringWriter capture = new StringWriter();
+		Console.SetOut(capture);
+		try { argAction(); } finally { Console.SetOut(old); }
+		return capture.ToString();
+	}
+}
