@@ -152,7 +152,7 @@ public static class Scenes
 		GameObject skull = Token("Red Skull", -40f, 0, Color.red, boomSound);
 		GameObject zone = Node("Close Call Zone", skull);
 		zone.tag = "CloseCall";
-		Add<SphereCollider>(zone, c => { c.isTrigger = true; c.radius = 1.2f; });
+		Add<SphereCollider>(zone, c => { c.isTrigger = true; c.radius = 2f; });
 		GameObject effect = Node("Close Call Effect", zone);
 		Add<ParticleSystem>(effect, p => p.duration = 1f);
 		Add<CloseCallBehavior>(zone, c => { c.closeCallEffect = effect; c.soundEffectPrefab = pickupSound; });

@@ -2,6 +2,8 @@
 // billing) per test, the score service stand-in on a free loopback port behind http_proxy, and the
 // example's own input commands to drive it.
 using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -78,6 +80,20 @@ public static class GameRun
 
 	public static T Get<T>(string argName) where T : Component { return Find(argName).GetComponent<T>(); }
 
+	// The player record as GameManager saved it in PlayerPrefs.
+	public static GameManager.PlayerRecord SavedRecord() {
+		byte[] data = Convert.FromBase64String(PlayerPrefs.GetString("PlayerRecord"));
+		return (GameManager.PlayerRecord)new BinaryFormatter().Deserialize(new MemoryStream(data));
+	}
+
+	// The player record the score service keeps for a player (setPlayerData), unpacked as the game does.
+	public static GameManager.PlayerRecord ServerRecord(string argId) {
+		string xml = Service.Handle("getPlayerData", new Dictionary<string, string> { { "username", argId }, { "key", "playerRecord" } });
+		string value = System.Xml.Linq.XElement.Parse(xml).Element("playerRecord").Value;
+		byte[] data = ZipUtilities.Decompress(Convert.FromBase64String(value));
+		return (GameManager.PlayerRecord)new BinaryFormatter().Deserialize(new MemoryStream(data));
+	}
+
 	// Captures what the game prints while argAction runs.
 	public static string Output(Action argAction) {
 		TextWriter old = Console.Out;
@@ -85,5 +101,18 @@ public static class GameRun
 		Console.SetOut(capture);
 		try { argAction(); } finally { Console.SetOut(old); }
 		return capture.ToString();
+	}
+}
+
+public static class Rounds
+{
+	// A Normal round in which the bomb is credited argCoins coins and argDistance of travel (as the
+	// board's pickups and the bomb's moves would report them), quit from the pause menu, back to the
+	// main menu.
+	public static void Finish(int argCoins = 0, float argDistance = 0f) {
+		GameRun.Do("tap Normal Button", "wait 0.5");
+		if (argCoins != 0) Messenger.Broadcast<int>("ScoreChange", argCoins);
+		if (argDistance != 0) Messenger.Broadcast<float, UnityEngine.Vector3>("DistanceChange", argDistance, UnityEngine.Vector3.zero);
+		GameRun.Do("key escape", "wait 0.5", "key escape", "wait 0.5", "tap Game Over Menu Button", "wait 0.5");
 	}
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
 			}
 		}
 		// The world box around the shape, from the corners of its scaled, rotated local box.
-		public Bounds bounds {
+		public virtual Bounds bounds {
 			get {
 				Vector3 half = LocalHalfSize(), lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = -lo;
 				for (int i = 0; i < 8; i++) {
@@ -55,8 +55,14 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
-		internal override Vector3 LocalHalfSize() { return Vector3.one * radius; }
-		internal override Vector3 Center() { return center; }
+		// A sphere's box does not turn with it: the scaled radius around its world centre.
+		public override Bounds bounds {
+			get {
+				Vector3 s = transform.lossyScale, c = transform.rotation * Vector3.Scale(s, center) + transform.position;
+				Vector3 r = Vector3.one * (radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))));
+				return new Bounds { min = c - r, max = c + r };
+			}
+		}
 	}
 
 	public sealed class Rigidbody : Component
