@@ -96,7 +96,7 @@ public class JobTests
 		MainMenu();
 		Do("tap Normal Button");
 		TokenBehavior coin = Spawned("Coin(Clone)"), skull = Spawned("Red Skull(Clone)"), passed = Spawned("Red Skull(Clone)", skull);
-		GameObject bomb = Find("Item 0");
+		GameObject bomb = Bomb();
 		int coins = int.Parse(Label("Coins Label")), closeCalls = int.Parse(Label("Close Calls Label"));
 		float health = Get<UISlider>("Health Bar").sliderValue;
 		// The bomb runs right along y = 0 through a coin and a skull, and passes a second skull closely.
@@ -114,6 +114,10 @@ public class JobTests
 		Assert.Equal(coins + 6, int.Parse(Label("Coins Label")));
 	}
 
+	static GameObject Bomb() {
+		return ((Component)UnityEngine.Object.FindObjectsOfType(typeof(CubeInput)).Single()).gameObject;
+	}
+
 	// Waits for the board to hold a grown, collectable token of the kind.
 	static TokenBehavior Spawned(string argPrefix, TokenBehavior argNot = null) {
 		for (int i = 0; i < 400; i++) {
@@ -123,5 +127,211 @@ public class JobTests
 			Do("wait 0.1");
 		}
 		throw new Xunit.Sdk.XunitException("no " + argPrefix + " spawned");
+	}
+
+	static string Scores(string argFunction, string argDifficulty) {
+		return Service.Handle(argFunction, new System.Collections.Generic.Dictionary<string, string> { { "difficulty", argDifficulty } });
+	}
+
+	[Fact]
+	public void J6_GameOver_ScoreTotalsPanelAndUploads() {
+		Fresh();
+		MainMenu();
+		Do("tap Normal Button", "wait 1");
+		Messenger.Broadcast<int>("ScoreChange", 12);
+		Messenger.Broadcast<float>("HealthChange", -100f);
+		GameManager.PlayerRecord record = SavedRecord();
+		Assert.Equal(GameManager.GameStates.GameOver, GameManager.GameState.gameState);
+		Assert.Equal(record.totalDistance + 12 * 50, record.highScoreNormal, 3);
+		Assert.Equal(12, record.currentCoins);
+		Assert.Equal(12, record.totalCoins);
+		Assert.Equal(1, record.gamesPlayedNormal);
+		Assert.Equal(1, record.rateGameReminderCount);
+		Do("wait 3");
+		int score = (int)System.Math.Round(record.highScoreNormal);
+		Assert.Equal(score.ToString("D7"), Label("Final Score Label"));
+		Assert.Equal("0012", Label("Final Coins Label"));
+		Assert.Equal(1f, Get<UILabel>("New High Score Label").alpha);
+		Assert.Equal(0f, Get<UILabel>("Level Up Label").alpha);
+		Assert.Contains("score=\"" + score + "\"", Scores("getScores", "2"));
+		Assert.Contains("<score score=\"12\" difficulty=\"10\" data=\"" + score + "\"", Scores("getScores", "10"));
+
+		Do("tap Play Again Button", "wait 1");
+		Messenger.Broadcast<float, Vector3>("DistanceChange", 11000f, Vector3.zero);
+		Messenger.Broadcast<float>("HealthChange", -100f);
+		Do("wait 0.5");
+		Assert.Equal(1f, Get<UILabel>("Level Up Label").alpha);
+		Assert.Equal(2, SavedRecord().playerLevel);
+	}
+
+	[Fact]
+	public void J7_PauseResumeQuit_EscapeAndBackground() {
+		Fresh();
+		MainMenu();
+		Do("tap Normal Button", "wait 0.5", "tap Pause Button", "wait 0.5");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(GameManager.GameStates.GamePaused, GameManager.GameState.gameState);
+		Assert.NotNull(GameObject.Find("Pause Panel"));
+		Do("tap Resume Button", "wait 0.5");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Null(GameObject.Find("Pause Panel"));
+		Do("background");
+		Assert.Equal(GameManager.GameStates.GamePaused, GameManager.GameState.gameState);
+		Do("foreground", "key escape");
+		Assert.Equal(GameManager.GameStates.GameOver, GameManager.GameState.gameState);
+		Assert.Equal(1f, Time.timeScale);
+		Do("key escape", "wait 0.5");
+		Assert.Equal(GameManager.MenuStates.MainMenu, GameManager.GameState.menuState);
+		Do("background", "tap Normal Button", "key escape");
+		Assert.Equal(GameManager.GameStates.GamePaused, GameManager.GameState.gameState);
+
+		Fresh(argKeepPrefs: true);
+		Load("Main", 1f);
+		File.Delete(System.Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS"));
+		Do("key escape");
+		Assert.True(Application.hasQuit);
+		Assert.Equal("Bobby", SavedRecordFromFile().userName);
+	}
+
+	static GameManager.PlayerRecord SavedRecordFromFile() {
+		PlayerPrefs.Reload();
+		return SavedRecord();
+	}
+
+	[Fact]
+	public void J8_Menus_EachButtonSlidesItsPanelIn() {
+		Fresh();
+		MainMenu();
+		string[,] menus = {
+			{ "Help Button", "Help Panel" }, { "Credits Button", "Credits Panel" }, { "Stats Button", "Stats Panel" },
+			{ "Settings Button", "Settings Panel" }, { "Equipment Button", "Equipment Panel" }, { "Backgrounds Button", "Backgrounds Panel" },
+			{ "Play Store Button", "Play Store Panel" }, { "Leaderboard Button", "Leaderboard Panel" } };
+		for (int i = 0; i < menus.GetLength(0); i++) {
+			Do("tap " + menus[i, 0], "wait 0.1");
+			Assert.True(Find(menus[i, 1]).transform.localPosition.y > -800f);
+			Do("wait 0.4");
+			Assert.Equal(Vector3.zero, Find(menus[i, 1]).transform.localPosition);
+			Assert.Null(GameObject.Find("Main Menu Panel"));
+			Do("tap " + menus[i, 1].Replace("Panel", "Back Button"), "wait 0.5");
+			Assert.Null(GameObject.Find(menus[i, 1]));
+			Assert.NotNull(GameObject.Find("Main Menu Panel"));
+		}
+		Do("tap Stats Button", "wait 0.5");
+		Assert.StartsWith("Player Level: 1", Label("Stats Label"));
+	}
+
+	[Fact]
+	public void J9_PlayerStats_PanelAndMainMenu() {
+		Fresh();
+		MainMenu();
+		Rounds.Finish(argCoins: 10, argDistance: 100f);
+		Assert.StartsWith("Norm: ", Label("Best Scores Label"));
+		Assert.EndsWith("\nHard:   0", Label("Best Scores Label"));
+		Assert.Equal("10", Label("Coins On Hand Label"));
+		Assert.Equal("lvl: 1", Label("Player Level Label"));
+		Do("tap Stats Button", "wait 0.5");
+		string stats = Label("Stats Label");
+		Assert.Contains("Games Played: 1      ( 1 / 0 )", stats);
+		Assert.Contains("\nCurrent Coins: 10\nTotal Coins Collected: 10\nCoins per Game (avg): 10", stats);
+		Assert.Contains("Best Hard Score: 0.00", stats);
+		Assert.Contains("Distance until next Level: " + (10000 - SavedRecord().totalDistance).ToString("N2") + "m", stats);
+		Assert.Equal("Service ID:\n" + GameManager.UniqueID, Label("Service ID Label"));
+	}
+
+	[Fact]
+	public void J10_EquipmentStore_BuyEquipSaved() {
+		Fresh();
+		MainMenu();
+		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button");
+		Assert.Equal("0/10", Label("Life Extender Quantity Label"));
+		Do("tap Equipment Back Button", "wait 0.5");
+		Rounds.Finish(argCoins: 120);
+		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button", "tap Life Extender Buy Button", "tap Life Extender Buy Button");
+		Assert.Equal("2/10", Label("Life Extender Quantity Label"));
+		Assert.Equal("20", Label("Equipment Coins Label"));
+		Assert.Equal(20, SavedRecord().currentCoins);
+		Assert.Equal(2, PlayerPrefs.GetInt("LifeExtenderitemQuantity"));
+		Do("tap Life Extender Equip Button");
+		Assert.Equal("Equipped", Label("Life Extender Equip Label"));
+		Do("tap Death Killer Equip Button");
+		Assert.Equal("- Equip -", Label("Life Extender Equip Label"));
+		Assert.Equal("Equipped", Label("Death Killer Equip Label"));
+		Assert.Equal((int)GameManager.StoreItemType.DeathKiller, PlayerPrefs.GetInt("EquippedItem"));
+	}
+
+	[Fact]
+	public void J11_EquipmentInARound_HealAndKillSkull() {
+		Fresh();
+		MainMenu();
+		Rounds.Finish(argCoins: 200);
+		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button", "tap Life Extender Buy Button", "tap Death Killer Buy Button", "tap Life Extender Equip Button");
+		Do("tap Equipment Back Button", "wait 0.5", "tap Normal Button", "wait 0.5");
+		Assert.Equal("2x", Label("Equipment Count Label"));
+		Assert.NotNull(GameObject.Find("Life Icon Group"));
+		Assert.Null(GameObject.Find("Death Icon Group"));
+		Messenger.Broadcast<float>("HealthChange", -20f);
+		float health = Get<UISlider>("Health Bar").sliderValue;
+		Do("tap Use Equipment Button");
+		Assert.Equal(health + 11.25f / 45f, Get<UISlider>("Health Bar").sliderValue, 2);
+		Assert.Equal("1x", Label("Equipment Count Label"));
+		Assert.Equal(Color.red, Get<UISlicedSprite>("Equipment Button Background").color);
+		Do("tap Use Equipment Button");
+		Assert.Equal("1x", Label("Equipment Count Label"));
+		Do("wait 10.1");
+		Assert.Equal(Color.green, Get<UISlicedSprite>("Equipment Button Background").color);
+
+		Do("key escape", "key escape", "key escape", "wait 0.5", "tap Equipment Button", "wait 0.5", "tap Death Killer Equip Button", "tap Equipment Back Button", "wait 0.5");
+		Do("tap Normal Button");
+		TokenBehavior near = Spawned("Red Skull(Clone)");
+		Bomb().transform.position = near.transform.position + new Vector3(0, 3, 0);
+		Do("tap Use Equipment Button");
+		Assert.True(near == null);
+		Assert.Equal("0x", Label("Equipment Count Label"));
+	}
+
+	[Fact]
+	public void J12_DistanceMultiplier_PriceCapAndUse() {
+		Fresh();
+		MainMenu();
+		Do("tap Equipment Button", "wait 0.5");
+		Assert.Equal("Reach [009900]Level 2[-] to unlock", Label("Distance Multiplier Warning Label"));
+		Do("tap Distance Multiplier Buy Button", "tap Equipment Back Button", "wait 0.5");
+		Rounds.Finish(argCoins: 30, argDistance: 10001f);
+		Do("tap Equipment Button", "wait 0.5");
+		Assert.Equal("x1", Label("Distance Multiplier Quantity Label"));
+		Assert.Equal("25", Label("Distance Multiplier Price Label"));
+		Assert.Equal("", Label("Distance Multiplier Warning Label"));
+		Do("tap Distance Multiplier Buy Button");
+		Assert.Equal("x2", Label("Distance Multiplier Quantity Label"));
+		Assert.Equal("75", Label("Distance Multiplier Price Label"));
+		Assert.Equal("Reach [009900]Level 4[-] to unlock", Label("Distance Multiplier Warning Label"));
+		Assert.Equal(5, SavedRecord().currentCoins);
+		Do("tap Equipment Back Button", "wait 0.5", "tap Normal Button", "wait 0.5");
+		Assert.Equal("x2", Label("Multiplier Label"));
+		Do("key escape", "key escape", "key escape", "wait 0.5", "tap Hard Button", "wait 0.5");
+		Assert.Equal(0f, Get<UILabel>("Multiplier Label").alpha);
+	}
+
+	[Fact]
+	public void J13_Backgrounds_LevelLockEquipAndPreview() {
+		Fresh();
+		MainMenu();
+		Rounds.Finish(argCoins: 300);
+		Do("tap Backgrounds Button", "wait 0.5", "tap Paper2 Buy Button");
+		Assert.Equal("[00ff00]level 2[-]", Label("Paper2 Quantity Label"));
+		Do("tap Backgrounds Back Button", "wait 0.5");
+		Rounds.Finish(argDistance: 10001f);
+		Do("tap Backgrounds Button", "wait 0.5", "tap Paper2 Buy Button");
+		Assert.Equal("[ffff00]Purchased[-]", Label("Paper2 Quantity Label"));
+		Assert.Equal("200", Label("Backgrounds Coins Label"));
+		Do("tap Paper2 Equip Button");
+		Assert.Equal("Equipped", Label("Paper2 Equip Label"));
+		Assert.Equal("- Equip -", Label("Paper Equip Label"));
+		Assert.Equal("BackMaterialPaper2", Find("Board").renderer.sharedMaterial.name);
+		Do("tap Water Equip Button");
+		Assert.Equal("BackMaterialWater", Find("Board").renderer.sharedMaterial.name);
+		Assert.Equal("- Preview -", Label("Water Equip Label"));
+		Do("tap Backgrounds Back Button", "wait 0.5");
+		Assert.Equal("BackMaterialPaper2", Find("Board").renderer.sharedMaterial.name);
 	}
 }
