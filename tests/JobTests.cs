@@ -334,4 +334,202 @@ public class JobTests
 		Do("tap Backgrounds Back Button", "wait 0.5");
 		Assert.Equal("BackMaterialPaper2", Find("Board").renderer.sharedMaterial.name);
 	}
+
+	static void SeedPlayer(string argId, string argName, int argScore, string argDifficulty = "2") {
+		Service.Handle("createPlayer", new System.Collections.Generic.Dictionary<string, string> { { "username", argId }, { "first_name", argName } });
+		Service.Handle("createScore", new System.Collections.Generic.Dictionary<string, string> { { "username", argId }, { "score", argScore.ToString() }, { "difficulty", argDifficulty } });
+	}
+
+	static string[] Rows(string argLabel) {
+		return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.name == argLabel)
+			.OrderBy(l => l.transform.parent.name).SelectMany(l => l.text.Split('\n')).Where(r => r.Length > 0).ToArray();
+	}
+
+	[Fact]
+	public void J14_Leaderboard_TypesRanksOwnRowFilterAndFailures() {
+		Fresh();
+		MainMenu();
+		for (int i = 1; i <= 14; i++) SeedPlayer("id" + i, i == 3 ? "Shitake" : "Player" + i, 1000 * i);
+		SeedPlayer("id2", "Player2", 500);
+		Rounds.Finish(argCoins: 150);
+		int score = (int)System.Math.Round(SavedRecord().highScoreNormal);
+		Do("tap Leaderboard Button", "wait 1");
+		Assert.Equal("Your rank based on your [ff0000]Best Score[-] compared to the world", Label("Leaderboard Heading Label"));
+		int rank = 15 - score / 1000;
+		Assert.Equal(11, Rows("Ranks Label").Length);
+		Assert.Equal((rank - 5).ToString(), Rows("Ranks Label")[0]);
+		Assert.Contains("[FF0000]Bobby[-]", Rows("Names Label"));
+		Assert.Contains("[FF0000]" + score.ToString("N0") + "[-]", Rows("Scores Label"));
+
+		Do("select Leaderboard Type - Top Players -");
+		Assert.Equal("Leaderboard Loading...", Label("Server Fail Label"));
+		Do("wait 0.3");
+		Assert.Equal(15, Rows("Ranks Label").Length);
+		Assert.Equal(new[] { "1", "2", "3" }, Rows("Ranks Label").Take(3));
+		Assert.Equal("14,000", Rows("Scores Label")[0]);
+		Assert.Contains("******", Rows("Names Label"));
+		Assert.DoesNotContain("Shitake", Rows("Names Label"));
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(UIGrid)).Cast<UIGrid>().Single().transform.childCount);
+
+		Do("select Leaderboard Type - High Scores -", "wait 0.3");
+		Assert.Equal("The 100 [ff0000]Highest Scores[-] in the world", Label("Leaderboard Heading Label"));
+		Assert.Equal(17, Rows("Ranks Label").Length);
+		Assert.Equal(2, Rows("Names Label").Count(n => n == "[FF0000]Bobby[-]"));
+
+		Do("check Hard Mode Checkbox on", "wait 0.3");
+		Assert.Equal("No [FF0000]High Scores[-] Yet...\n\nNow's the perfect time to play!", Label("Server Fail Label"));
+		Service.Stop();
+		Do("check Hard Mode Checkbox off", "wait 0.3");
+		Assert.Equal("Unable to reach the leaderboard server.\nPlease try again later.", Label("Server Fail Label"));
+		Assert.Empty(Rows("Names Label"));
+	}
+
+	[Fact]
+	public void J15_Settings_AudioResetAndDebug() {
+		Fresh();
+		MainMenu();
+		Rounds.Finish(argCoins: 60);
+		string id = GameManager.UniqueID;
+		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button", "tap Equipment Back Button", "wait 0.5");
+		Do("tap Settings Button", "wait 0.5", "tap Audio Button");
+		Assert.Equal("AudioOff", Get<UISprite>("Audio Icon").spriteName);
+		Assert.Equal(0, PlayerPrefs.GetInt("AudioStatus"));
+		Assert.False(GameManager.AudioStatus);
+
+		Do("tap Debug Button", "wait 0.1");
+		Assert.StartsWith("Game Mode: MainMenu / Settings\nDevice Model: Stand-in Model", Label("Device Info Label"));
+		Do("tap Settings Back Button", "wait 0.5", "tap Normal Button", "wait 0.3");
+		Assert.False(Spawned("Coin(Clone)").localAudioStatus);
+		Program.Execute("swipe 100 200 300 200");
+		LineBehavior line = UnityEngine.Object.FindObjectsOfType(typeof(LineBehavior)).Cast<LineBehavior>().Single();
+		Assert.NotEqual("", line.deathCountDown.GetComponent<TextMesh>().text);
+		Assert.True(line.transform.FindChild("Segment 1").renderer.enabled);
+
+		Do("key escape", "key escape", "key escape", "wait 0.5", "tap Settings Button", "wait 0.5", "tap Reset Stats Button", "wait 0.5");
+		GameManager.PlayerRecord record = SavedRecord();
+		Assert.Equal(id, record.uniqueID);
+		Assert.Equal(0, record.currentCoins);
+		Assert.Equal(0, record.gamesPlayedNormal);
+		Assert.Equal(GameManager.MenuStates.FirstTime, GameManager.GameState.menuState);
+		Assert.Equal(0, PlayerPrefs.GetInt("LifeExtenderitemQuantity"));
+		Assert.True(GameManager.AudioStatus);
+	}
+
+	[Fact]
+	public void J16_RateReminder_AfterSixteenGamesAndAnswers() {
+		Fresh();
+		MainMenu();
+		for (int i = 0; i < 16; i++) Rounds.Finish();
+		Assert.Equal(16, SavedRecord().rateGameReminderCount);
+		Fresh(argKeepPrefs: true);
+		Load("Main", 3.5f);
+		Assert.NotNull(GameObject.Find("Reminder Panel"));
+		Do("tap Reminder Later Button", "wait 0.6");
+		Assert.Null(GameObject.Find("Reminder Panel"));
+		Assert.Equal(GameManager.PlayerRatedGame.No, SavedRecord().playerRatedGame);
+		Assert.Equal(0, SavedRecord().rateGameReminderCount);
+
+		Do("tap Play Store Button", "wait 0.5");
+		string said = Output(() => Do("tap Rate Button"));
+		Assert.Contains("[OpenURL] market://details?id=com.TelroMex.BouncingBombs", said);
+		Assert.Equal(GameManager.PlayerRatedGame.Yes, SavedRecord().playerRatedGame);
+		Do("tap Play Store Back Button", "wait 0.5");
+		Rounds.Finish();
+		Assert.Equal(0, SavedRecord().rateGameReminderCount);
+	}
+
+	[Fact]
+	public void J17_DonationsAndAds_UnpaidStandInKeepsAds() {
+		Fresh();
+		MainMenu();
+		Assert.Equal("SMART_BANNER", AdMobUnityPlugin.banner);
+		Assert.True(AdMobUnityPlugin.shown);
+		Assert.Equal(new Vector3(0, -102, 0), Find("Bottom Buttons").transform.localPosition);
+		Do("tap Normal Button");
+		Assert.False(AdMobUnityPlugin.shown);
+		Do("tap Pause Button");
+		Assert.True(AdMobUnityPlugin.shown);
+		Do("tap Resume Button", "key escape", "key escape");
+		Assert.True(AdMobUnityPlugin.shown);
+		Do("key escape", "wait 0.5", "tap Play Store Button", "wait 0.5");
+		string said = Output(() => Do("tap Donate 99 Button"));
+		Assert.Contains("[Billing] purchase of donation.99 was not completed", said);
+		Assert.Equal(0f, Get<UILabel>("Donation Thanks Label").alpha);
+		Do("tap Play Store Back Button", "wait 0.5");
+		Assert.True(AdMobUnityPlugin.shown);
+		Assert.False(AdMobUnityPlugin.stopped);
+
+		AndroidPurchases.purchased = true;
+		Find("GameManager").SendMessage("PurchaseCompleted");
+		Assert.True(AdMobUnityPlugin.stopped);
+		Assert.Equal(new Vector3(0, -160, 0), Find("Bottom Buttons").transform.localPosition);
+		Assert.False(Find("Play Store Button").GetComponent<TweenScale>().enabled);
+	}
+
+	[Fact]
+	public void J18_ContactSupport_MailtoLink() {
+		Fresh();
+		MainMenu();
+		Do("tap Settings Button", "wait 0.5");
+		string said = Output(() => Do("tap Support Button"));
+		Assert.Contains("[OpenURL] mailto:support@bouncingbombs.example?subject=Bouncing Bombs Support (v1.0.5)&body=Service Tag: " + GameManager.UniqueID +
+			"\nBuild Version: v1.0.5\nPhone Model: Stand-in Model 480x800\nO/S: Android OS 4.2.2 (stand-in)\nScreen: 480 x 800\n", said);
+	}
+
+	[Fact]
+	public void J19_SavedRecord_RestartMigrationAndRefusal() {
+		Fresh();
+		MainMenu();
+		Rounds.Finish(argCoins: 33);
+		Fresh(argKeepPrefs: true);
+		Load("Main", 3.5f);
+		Assert.Equal("33", Label("Coins On Hand Label"));
+		Assert.Equal(GameManager.MenuStates.MainMenu, GameManager.GameState.menuState);
+
+		Fresh();
+		PlayerPrefs.SetString("UserName", "Oldtimer");
+		PlayerPrefs.SetFloat("HighDistance", 1234f);
+		PlayerPrefs.SetInt("TotalScore", 77);
+		PlayerPrefs.SetInt("PlayerLevel", 3);
+		PlayerPrefs.SetString("UniqueID", "old-id");
+		PlayerPrefs.Save();
+		PlayerPrefs.Reload();
+		Load("Main", 3.5f);
+		GameManager.PlayerRecord record = SavedRecord();
+		Assert.Equal("Oldtimer", record.userName);
+		Assert.Equal(1234f, record.highScoreNormal);
+		Assert.Equal(77, record.currentCoins);
+		Assert.Equal(3, record.playerLevel);
+		Assert.Equal("old-id", record.uniqueID);
+		Assert.False(PlayerPrefs.HasKey("UserName") || PlayerPrefs.HasKey("TotalScore"));
+		Assert.Equal("77", Label("Coins On Hand Label"));
+
+		Fresh();
+		MemoryStream other = new MemoryStream();
+		new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(other, new System.Collections.Generic.List<string> { "x" });
+		PlayerPrefs.SetString("PlayerRecord", System.Convert.ToBase64String(other.ToArray()));
+		System.Exception refused = Assert.ThrowsAny<System.Exception>(() => new GameManager());
+		Assert.Contains("Unexpected type in saved data", refused.Message);
+	}
+
+	[Fact]
+	public void J20_TestScene_PlayerRecordDragReadoutAndButton() {
+		Fresh();
+		Load("Test", 0.1f);
+		ScoreServerManager.ScoreServerRequest request = default(ScoreServerManager.ScoreServerRequest);
+		request.type = ScoreServerManager.ScoreServerRequestType.SetPlayer;
+		request.playerRecord = GameManager.GenerateDefaultPlayerRecord();
+		request.playerRecord.uniqueID = "11111111-2222-3333-4444-555555555555";
+		request.playerRecord.userName = "Tester";
+		request.playerRecord.totalCoins = 4321;
+		Messenger.Broadcast("ScoreServerRequest", request);
+		Wait(4.5f);
+		Assert.Contains("userName=Tester\nuniqueID=11111111-2222-3333-4444-555555555555\n", Label("Test Label"));
+		Assert.Contains("\ntotalCoins=4321\n", Label("Test Label"));
+		Do("swipe 240 400 300 500");
+		Assert.Equal("Screen Pos:  (300.0, 500.0, 0.0)\nViewPt Pos:  (0.6, 0.6, 0.0)\nWorld 1 Pos: (3.0, 5.0, -10.0)\nWorld 2 Pos: (3.0, 5.0, -10.0)\nMouse Finished Dragging",
+			Label("Position Label"));
+		Do("tap Wellenor Button");
+		Assert.Equal("Wellenor Button", Label("Wellenor Label"));
+	}
 }
