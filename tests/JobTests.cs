@@ -114,17 +114,44 @@ public class JobTests
 		Assert.Equal(coins + 6, int.Parse(Label("Coins Label")));
 	}
 
+	[Fact]
+	public void J5_Pickups_MegaCubeHelpersSpawnersAndTimedTokens() {
+		Fresh();
+		MainMenu();
+		Do("tap Normal Button");
+		TokenBehavior timed = Spawned("Coin(Clone)");
+		Assert.InRange(int.Parse(timed.transform.FindChild("CountDown").GetComponent<TextMesh>().text), 1, 12);
+		TokenBehavior cube = Spawned("Mega Cube(Clone)"), spawner = Spawned("Coin Spawner(Clone)");
+		GameObject bomb = Bomb();
+		bomb.transform.position = new Vector3(-8, -10, 0);
+		bomb.GetComponent<Rigidbody>().velocity = new Vector3(10, 0, 0);
+		cube.transform.position = new Vector3(-5, -10, 0);
+		spawner.transform.position = new Vector3(2, 10, 0);
+		Do("wait 0.4");
+		Assert.True(cube == null);
+		Transform helpers = Find("Helper Collection").transform;
+		Assert.True(helpers.childCount > 0);
+		bomb.transform.position = new Vector3(0, 10, 0);
+		bomb.GetComponent<Rigidbody>().velocity = new Vector3(10, 0, 0);
+		Do("wait 0.3");
+		Assert.True(spawner == null);
+		Assert.Equal(4, Find("Token Collection").transform.Cast<Transform>().Count(t => t.name.StartsWith("Coin(Clone) - ")));
+		Do("wait 13");
+		Assert.True(timed == null);
+	}
+
 	static GameObject Bomb() {
 		return ((Component)UnityEngine.Object.FindObjectsOfType(typeof(CubeInput)).Single()).gameObject;
 	}
 
-	// Waits for the board to hold a grown, collectable token of the kind.
+	// Waits for the board to hold a grown, collectable token of the kind (the bomb kept healthy meanwhile).
 	static TokenBehavior Spawned(string argPrefix, TokenBehavior argNot = null) {
 		for (int i = 0; i < 400; i++) {
+			Do("wait 0.1");
 			TokenBehavior t = UnityEngine.Object.FindObjectsOfType(typeof(TokenBehavior)).Cast<TokenBehavior>()
 				.FirstOrDefault(x => x.name.StartsWith(argPrefix) && x != argNot && x.GetComponent<TweenScale>().enabled == false);
 			if (t != null) return t;
-			Do("wait 0.1");
+			Messenger.Broadcast<float>("HealthChange", 45f);
 		}
 		throw new Xunit.Sdk.XunitException("no " + argPrefix + " spawned");
 	}
