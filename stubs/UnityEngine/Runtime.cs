@@ -96,8 +96,10 @@ namespace UnityEngine
 				Exception inner = e.InnerException;
 				string where = (inner.StackTrace ?? "").Split('\n')[0].Trim();
 				Debug.LogError(inner.GetType().Name + ": " + inner.Message + " " + where);
-				return null;
+			} catch (ArgumentException) {
+				Debug.LogError("Failed to call function " + argMethod.Name + " of class " + argTarget.GetType().Name + ": wrong argument " + argValue);
 			}
+			return null;
 		}
 
 		internal static bool Send(GameObject argTarget, string argMethod, object argValue) {
