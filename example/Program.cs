@@ -105,7 +105,7 @@ public static class Program
 		sb.AppendFormat("=== screen: {0} t={1:0.00}s state={2}/{3} timeScale={4}\n", Application.loadedLevelName, Time.time, state.gameState, state.menuState, Time.timeScale);
 		IEnumerable<GameObject> panels = UnityEngine.Object.FindObjectsOfType(typeof(UIHandleGameStateChange)).Cast<Component>().Select(c => c.gameObject)
 			.Concat(UnityEngine.Object.FindObjectsOfType(typeof(UserRemindersPanelBehavior)).Cast<Component>().Select(c => c.gameObject));
-		if (GameObject.Find("Main Camera") == null || Application.loadedLevelName != "Main") {
+		if (Application.loadedLevelName != "Main") {
 			panels = UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
 		}
 		foreach (GameObject panel in panels) {

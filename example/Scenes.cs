@@ -209,8 +209,8 @@ public static class Scenes
 		Add<HelperCollectionManager>(Node("Helper Collection", null), h => { h.tokenPrefabs = new[] { miniBomb, coinHelper }; h.coinPrefab = coin; });
 
 		GameObject gear = Node("Equipment Users", null);
-		Add<UseHealthEquipment>(gear, u => { u.itemType = GameManager.StoreItemType.LifeExtender; u.healPercent = 25; u.heal = 11.25f; });
-		Add<UseHealthEquipment>(gear, u => { u.itemType = GameManager.StoreItemType.MegaLifeExtender; u.healPercent = 50; u.heal = 22.5f; });
+		Add<UseHealthEquipment>(gear, u => { u.itemType = GameManager.StoreItemType.LifeExtender; u.healPercent = 25; });
+		Add<UseHealthEquipment>(gear, u => { u.itemType = GameManager.StoreItemType.MegaLifeExtender; u.healPercent = 50; });
 		Add<UseDeathKillerEquipment>(gear, u => u.itemType = GameManager.StoreItemType.DeathKiller);
 		Add<UseDeathKillerEquipment>(gear, u => u.itemType = GameManager.StoreItemType.MegaDeathKiller);
 	}
