@@ -61,7 +61,8 @@ public class ScoreService
 					if (n <= 0) break;
 					read += n;
 				}
-				string target = requestLine.Split(' ').Length > 1 ? requestLine.Split(' ')[1] : "";
+				string[] request = requestLine.Split(' ');
+				string target = request.Length > 1 ? request[1] : "";
 				string path = target.StartsWith("http") ? new Uri(target).AbsolutePath : target.Split('?')[0];
 				string answer = path.StartsWith("/v1/") ? Handle(path.Substring(4), ParseForm(Encoding.UTF8.GetString(body))) : null;
 				byte[] payload = Encoding.UTF8.GetBytes(answer ?? "<error>Not found</error>");

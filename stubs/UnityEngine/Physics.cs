@@ -14,7 +14,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool enabled = true;
 		public bool isTrigger;
@@ -27,28 +27,26 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		// The world box around the shape, from the corners of its scaled, rotated local box.
-		public virtual Bounds bounds {
-			get {
-				Vector3 half = LocalHalfSize(), lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = -lo;
-				for (int i = 0; i < 8; i++) {
-					Vector3 corner = new Vector3((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y, (i & 4) == 0 ? -half.z : half.z);
-					Vector3 w = transform.rotation * Vector3.Scale(transform.lossyScale, Center() + corner) + transform.position;
-					for (int k = 0; k < 3; k++) { lo[k] = Math.Min(lo[k], w[k]); hi[k] = Math.Max(hi[k], w[k]); }
-				}
-				return new Bounds { min = lo, max = hi };
-			}
-		}
-		internal virtual Vector3 LocalHalfSize() { return Vector3.one * 0.5f; }
-		internal virtual Vector3 Center() { return Vector3.zero; }
+		// The world box around the shape.
+		public abstract Bounds bounds { get; }
 	}
 
 	public sealed class BoxCollider : Collider
 	{
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
-		internal override Vector3 LocalHalfSize() { return size * 0.5f; }
-		internal override Vector3 Center() { return center; }
+		// From the corners of its scaled, rotated local box.
+		public override Bounds bounds {
+			get {
+				Vector3 half = size * 0.5f, lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = -lo;
+				for (int i = 0; i < 8; i++) {
+					Vector3 corner = new Vector3((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y, (i & 4) == 0 ? -half.z : half.z);
+					Vector3 w = transform.rotation * Vector3.Scale(transform.lossyScale, center + corner) + transform.position;
+					for (int k = 0; k < 3; k++) { lo[k] = Math.Min(lo[k], w[k]); hi[k] = Math.Max(hi[k], w[k]); }
+				}
+				return new Bounds { min = lo, max = hi };
+			}
+		}
 	}
 
 	public sealed class SphereCollider : Collider

@@ -346,7 +346,7 @@ namespace UnityEngine
 				Time.deltaTime = frameDelta;
 				foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.enabled) Call(mb, "Update", null);
 				foreach (Coroutine c in coroutines.ToArray()) {
-					if (!c.done && c.startFrame != frameCount && coroutines.Contains(c) && Ready(c)) Step(c);
+					if (c.startFrame != frameCount && coroutines.Contains(c) && Ready(c)) Step(c);
 				}
 				foreach (Invocation i in invokes.ToArray()) {
 					if (Time.time >= i.time && invokes.Remove(i) && !i.owner.destroyed) Call(i.owner, i.method, null);
