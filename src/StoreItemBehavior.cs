@@ -222,6 +222,7 @@ public class StoreItemBehavior : MonoBehaviour {
 		buyButtonLabelText = buyButtonLabel.GetComponent<UILabel>();
 		buyButtonBackgroundColor = buyButtonBackground.GetComponent<UISlicedSprite>();
 		coolDownLabelText = coolDownLabel.GetComponent<UILabel>();
+		LoadItemData();
 	}
 
 	/// <summary>
@@ -560,6 +561,7 @@ public class StoreItemBehaviorBackground : MonoBehaviour {
 		quantityLabelText = quantityLabel.GetComponent<UILabel>();
 		buyButtonLabelText = buyButtonLabel.GetComponent<UILabel>();
 		buyButtonBackgroundColor = buyButtonBackground.GetComponent<UISlicedSprite>();
+		LoadItemData();
 	}
 	
 	void Init() {

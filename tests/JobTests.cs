@@ -272,8 +272,8 @@ public class JobTests
 		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button");
 		Assert.Equal("0/10", Label("Life Extender Quantity Label"));
 		Do("tap Equipment Back Button", "wait 0.5");
-		Rounds.Finish(argCoins: 120);
-		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button", "tap Life Extender Buy Button", "tap Life Extender Buy Button");
+		Rounds.Finish(argCoins: 220);
+		Do("tap Equipment Button", "wait 0.5", "tap Death Killer Buy Button", "tap Life Extender Buy Button", "tap Life Extender Buy Button", "tap Life Extender Buy Button");
 		Assert.Equal("2/10", Label("Life Extender Quantity Label"));
 		Assert.Equal("20", Label("Equipment Coins Label"));
 		Assert.Equal(20, SavedRecord().currentCoins);
@@ -284,6 +284,14 @@ public class JobTests
 		Assert.Equal("- Equip -", Label("Life Extender Equip Label"));
 		Assert.Equal("Equipped", Label("Death Killer Equip Label"));
 		Assert.Equal((int)GameManager.StoreItemType.DeathKiller, PlayerPrefs.GetInt("EquippedItem"));
+
+		// A restart keeps every purchase: the bought entry listed after the equipped one too.
+		Do("tap Life Extender Equip Button");
+		Fresh(argKeepPrefs: true);
+		Load("Main", 3.5f);
+		Do("tap Equipment Button", "wait 0.5");
+		Assert.Equal("Equipped", Label("Life Extender Equip Label"));
+		Assert.Equal("1/10", Label("Death Killer Quantity Label"));
 	}
 
 	[Fact]
@@ -360,6 +368,13 @@ public class JobTests
 		Assert.Equal("- Preview -", Label("Water Equip Label"));
 		Do("tap Backgrounds Back Button", "wait 0.5");
 		Assert.Equal("BackMaterialPaper2", Find("Board").renderer.sharedMaterial.name);
+
+		// The bought, equipped background is still equipped and on the board after a restart.
+		Fresh(argKeepPrefs: true);
+		Load("Main", 3.5f);
+		Assert.Equal("BackMaterialPaper2", Find("Board").renderer.sharedMaterial.name);
+		Do("tap Backgrounds Button", "wait 0.5");
+		Assert.Equal("Equipped", Label("Paper2 Equip Label"));
 	}
 
 	static void SeedPlayer(string argId, string argName, int argScore, string argDifficulty = "2") {
