@@ -1,7 +1,8 @@
 // Score service stand-in (not the real web service): a small HTTP server on 127.0.0.1 that keeps
-// players, player data and scores in memory and answers the game's form POSTs with the XML the game
-// reads. It takes proxy-style requests (absolute URIs, http_proxy pointed at it) and plain /v1/ paths.
-// Usage: Scoreoid PORT
+// players, player data and scores and answers the game's form POSTs with the XML the game reads. It
+// takes proxy-style requests (absolute URIs, http_proxy pointed at it) and plain /v1/ paths.
+// Usage: Scoreoid PORT [STORE]: with STORE, a plain text file read at the start and written after each
+// change (a record a line, its fields tab-separated and URI-escaped); without it, in memory only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,16 +22,48 @@ public class ScoreService
 	readonly Dictionary<string, string> playerData = new Dictionary<string, string>();
 	readonly List<Score> scores = new List<Score>();
 	readonly object gate = new object();
+	readonly string store;
 	TcpListener listener;
 
 	public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
 	public static void Main(string[] args) {
-		ScoreService service = new ScoreService();
+		ScoreService service = new ScoreService(args.Length > 1 ? args[1] : null);
 		service.Start(args.Length > 0 ? int.Parse(args[0]) : 0);
 		Console.WriteLine("Score service stand-in listening on 127.0.0.1:" + service.Port);
 		Thread.Sleep(Timeout.Infinite);
 	}
+
+	public ScoreService(string argStore = null) {
+		store = argStore;
+		if (store == null || !File.Exists(store)) return;
+		foreach (string line in File.ReadAllLines(store)) {
+			string[] f = line.Split('\t').Select(Uri.UnescapeDataString).ToArray();
+			if (f[0] == "player") {
+				players[f[1]] = new Dictionary<string, string>();
+				for (int i = 2; i + 1 < f.Length; i += 2) players[f[1]][f[i]] = f[i + 1];
+			} else if (f[0] == "data") {
+				playerData[f[1]] = f[2];
+			} else if (f[0] == "score") {
+				scores.Add(new Score { username = f[1], score = int.Parse(f[2]), difficulty = f[3], data = f[4], platform = f[5],
+					date = DateTime.Parse(f[6], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) });
+			}
+		}
+	}
+
+	// Writes the whole store anew (kept in memory only when no file was named).
+	void Save() {
+		if (store == null) return;
+		List<string> lines = new List<string>();
+		foreach (KeyValuePair<string, Dictionary<string, string>> p in players) {
+			lines.Add(Line(new[] { "player", p.Key }.Concat(p.Value.SelectMany(kv => new[] { kv.Key, kv.Value }))));
+		}
+		foreach (KeyValuePair<string, string> d in playerData) lines.Add(Line(new[] { "data", d.Key, d.Value }));
+		foreach (Score s in scores) lines.Add(Line(new[] { "score", s.username, s.score.ToString(), s.difficulty, s.data, s.platform, s.date.ToString("o") }));
+		File.WriteAllLines(store, lines);
+	}
+
+	static string Line(IEnumerable<string> argFields) { return string.Join("\t", argFields.Select(Uri.EscapeDataString)); }
 
 	public void Start(int argPort) {
 		listener = new TcpListener(IPAddress.Loopback, argPort);
@@ -108,14 +141,17 @@ public class ScoreService
 			case "createPlayer":
 				if (user.Length == 0 || players.ContainsKey(user)) return "<error>Player already exists or no username</error>";
 				players[user] = new Dictionary<string, string>(argForm);
+				Save();
 				return "<success>The player has been created</success>";
 			case "editPlayer":
 				if (!players.ContainsKey(user)) return "<error>Player not found</error>";
 				foreach (KeyValuePair<string, string> kv in argForm) players[user][kv.Key] = kv.Value;
+				Save();
 				return "<success>The player has been updated</success>";
 			case "setPlayerData":
 				if (!players.ContainsKey(user)) return "<error>Player not found</error>";
 				playerData[user + "\n" + Field(argForm, "key")] = Field(argForm, "value");
+				Save();
 				return "<success>The player data has been saved</success>";
 			case "getPlayerData": {
 				string key = Field(argForm, "key"), value;
@@ -127,6 +163,7 @@ public class ScoreService
 				if (user.Length == 0 || !int.TryParse(Field(argForm, "score"), out score)) return "<error>A username and a score are needed</error>";
 				scores.Add(new Score { username = user, score = score, difficulty = Field(argForm, "difficulty"), data = Field(argForm, "data"),
 					platform = Field(argForm, "platform"), date = DateTime.UtcNow });
+				Save();
 				return "<success>The score has been saved</success>";
 			}
 			case "getScores":
