@@ -6,7 +6,7 @@
 set -e
 cd "$(dirname "$0")"
 port="${SCORE_PORT:-8765}"
-dotnet build BouncingBombs.slnx -v q -nologo > /dev/null
+dotnet build Game.slnx -v q -nologo > /dev/null
 dotnet stubs/Scoreoid/bin/Debug/net10.0/Scoreoid.dll "$port" "${SCORE_SERVICE_STORE:-ScoreService.txt}" > /dev/null &
 service=$!
 trap 'kill $service 2>/dev/null' EXIT

@@ -98,7 +98,7 @@ public static class Scenes
 		Add<InitGameManagerSingleton>(splash);
 		Add<SplashScreen>(splash);
 		Add<MessengerHelper>(Node("Messenger Helper", null));
-		Label("Splash Label", splash, "Bouncing Bombs");
+		Label("Splash Label", splash, "A 2D Arcade Game");
 	}
 
 	static void BuildLoading() {
