@@ -39,6 +39,7 @@ public class CubeInput : MonoBehaviour {
 		Messenger.RemoveListener("LevelUp", new Callback(OnLevelChange));
         Messenger.RemoveListener<bool>("AudioStatus", new Callback<bool>(OnAudioStatus));
         Messenger.RemoveListener<float>("MaxHealth", new Callback<float>(OnMaxHealthChange));
+        Messenger.RemoveListener<GameManager.GameStateRecord>("GameStateChange", new Callback<GameManager.GameStateRecord>(OnGameStateChange));
 	}
 	
 	void OnAudioStatus(bool argStatus){

@@ -18,13 +18,14 @@ public class DistancePowerupMultiplierBehavior : MonoBehaviour {
 	
 	void OnChange(int argDist, bool argSpecial){
 		distMult = argDist;
+		testMult = argDist;
 		special = argSpecial;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		// Update forces distMult back to testMult. Each mismatch, including one set by a
-		// broadcast, also flips special.
+		// Update forces distMult back to testMult (a broadcast sets both). Each mismatch also
+		// flips special.
 		if(distMult != testMult){
 			distMult = testMult;
 			special = !special;

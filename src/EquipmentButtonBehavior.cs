@@ -93,7 +93,9 @@ public class EquipmentButtonBehavior : MonoBehaviour {
 			} else {
 				localItemQuantity += argQuantity;
 			}
-			ul.text = localItemQuantity.ToString() + "x";
+			if(ul != null){
+				ul.text = localItemQuantity.ToString() + "x";
+			}
 		}
 	}
 	
@@ -150,7 +152,9 @@ public class EquipmentButtonBehavior : MonoBehaviour {
 				equipmentReady = false;
 				Messenger.Broadcast("RequestUseEquipment");
 				cooldownCountdown = localItemCooldown;
-				buttonBackgroundColor.color = disabledColor;
+				if(buttonBackgroundColor != null){
+					buttonBackgroundColor.color = disabledColor;
+				}
 			}
 		}
 	}

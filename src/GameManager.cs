@@ -48,10 +48,11 @@ public class GameManager
 
 
     /// <summary>
-    /// Only lets the saved record types through when reading saved data.
+    /// Only lets the saved record types through when reading saved data, here and from the score
+    /// service.
     /// </summary>
 
-    sealed class SavedRecordBinder : System.Runtime.Serialization.SerializationBinder
+    internal sealed class SavedRecordBinder : System.Runtime.Serialization.SerializationBinder
     {
         /// <summary>
         /// This binder is the only list of types that saved data may contain. If PlayerRecord ever

@@ -137,8 +137,6 @@ public class GameManagerBehavior : MonoBehaviour {
 	}
 	
 	void ContactSupport() {
-		// Subject and body are not URL-encoded; spaces and newlines go straight into the mailto
-		// link.
 		string subject = "Bouncing Bombs Support (" + GameManager.VersionInfo + ")";
 		string body = "Service Tag: " + GameManager.UniqueID + "\n";
 		body += "Build Version: " + GameManager.VersionInfo + "\n";
@@ -147,7 +145,8 @@ public class GameManagerBehavior : MonoBehaviour {
 		body += "Screen: " + Screen.width + " x " + Screen.height + "\n";
 		body += "\n" + "Feedback: ";
 			
-		Application.OpenURL("mailto:support@bouncingbombs.example?subject=" + subject + "&body=" + body);
+		Application.OpenURL("mailto:support@bouncingbombs.example?subject=" + System.Uri.EscapeDataString(subject) +
+			"&body=" + System.Uri.EscapeDataString(body));
 	}
 	
 	/// <summary>

@@ -32,6 +32,11 @@ public class HelperBehavior : MonoBehaviour {
 		Messenger.AddListener <bool> ("AudioStatus", OnAudioStatus);
 	}
 	
+	void OnDestroy() {
+		Messenger.RemoveListener <GameManager.GameStateRecord> ("GameStateChange", OnGameStateChange);
+		Messenger.RemoveListener <bool> ("AudioStatus", OnAudioStatus);
+	}
+	
 	// Use this for initialization
 	void Initialize () {
 		Messenger.Broadcast("RequestGameState");

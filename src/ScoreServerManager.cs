@@ -72,7 +72,7 @@ public class ScoreServerManager : MonoBehaviour {
 	
 	
 	/* API Values */
-	private const string baseURL = "http://api.scoreoid.com/v1/";
+	private const string baseURL = "https://api.scoreoid.com/v1/";
 	private const string gameID = "YOUR_GAME_ID";
 	private const string apiKey = "YOUR_API_KEY";
 	private const string saveDataKey = "playerRecord";
@@ -115,6 +115,7 @@ public class ScoreServerManager : MonoBehaviour {
  
 			/* Deserialize */
 			IFormatter formatterDes = new BinaryFormatter();
+			formatterDes.Binder = new GameManager.SavedRecordBinder();
  
  
 			/* Memory Stream Stuff */
@@ -572,7 +573,12 @@ public class ScoreServerManager : MonoBehaviour {
 			{
 				string tmpValue = xmlReader.ReadElementString(key);
 				Debug.Log ("Value: " + tmpValue);
-				retVal = DeSerializePlayerRecord(tmpValue);
+				/* A value that does not unpack to a player record leaves the default one */
+				try {
+					retVal = DeSerializePlayerRecord(tmpValue);
+				} catch (Exception e) {
+					Debug.LogError ("Player record not read: " + e.Message);
+				}
 			}
 		}
 		return retVal;

@@ -14,6 +14,10 @@ public class ScoreServerPlayerManager : MonoBehaviour {
 		Messenger.AddListener<GameManager.PlayerRecord>("ServerPlayerRecord", OnServerPlayerRecord);
 	}
 
+	void OnDestroy() {
+		Messenger.RemoveListener<GameManager.PlayerRecord>("ServerPlayerRecord", OnServerPlayerRecord);
+	}
+
 	void OnServerPlayerRecord(GameManager.PlayerRecord argRec) {
 		testLabel.text = argRec.ToString ();
 	}

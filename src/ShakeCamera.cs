@@ -12,6 +12,10 @@ public class ShakeCamera : MonoBehaviour {
 		Messenger.AddListener("ShakeCamera", OnShakeCamera);	
 	}
 
+	void OnDestroy() {
+		Messenger.RemoveListener("ShakeCamera", OnShakeCamera);
+	}
+
 	void Start () {
 		cam = Camera.main.transform;
 		gameObject.transform.position = cam.position;

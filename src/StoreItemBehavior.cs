@@ -487,6 +487,7 @@ public class StoreItemBehaviorBackground : MonoBehaviour {
 			localCoins -= itemPrice;
 			Messenger.Broadcast("TotalScoreChange", itemPrice);
 			itemQuantity++;
+			totalItemsPurchased++;
 			SaveItemData();
 			SetQuantity(itemQuantity, true);
 			UpdateBuyButton();

@@ -99,6 +99,12 @@ public class TokenBehavior : MonoBehaviour {
 		OnMaxHealthChange(maxHealth);
 	}
 	
+	void OnDestroy() {
+		Messenger.RemoveListener("GameStateChange", (Callback<GameManager.GameStateRecord>)OnGameStateChange);
+		Messenger.RemoveListener("MaxHealth", (Callback<float>)OnMaxHealthChange);
+		Messenger.RemoveListener("AudioStatus", (Callback<bool>)OnAudioStatus);
+	}
+	
 	void Start () {
 		countDown = transform.FindChild("CountDown");
 		if(countDown != null) {

@@ -49,6 +49,9 @@ public class TokenCollectionManager : MonoBehaviour {
 				}
 			}
 		}
+		if(targetToken == null){
+			return false;
+		}
 		targetToken.SendMessage("KillYourself", true);
 		
 		return true;
@@ -58,7 +61,9 @@ public class TokenCollectionManager : MonoBehaviour {
 		GameObject[] tokenArray = tokenCollection.ToArray();
 		foreach(GameObject tok in tokenArray) {
 			// Iterates a copy because each kill ends in KillChild removing from tokenCollection.
-			tok.SendMessage("KillYourself", true);
+			if(tok != null){
+				tok.SendMessage("KillYourself", true);
+			}
 		}
 		
 		return true;

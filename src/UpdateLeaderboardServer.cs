@@ -49,7 +49,7 @@ public class UpdateLeaderboardServer : MonoBehaviour
 	IEnumerator UpdatePlayerInfo(bool argCoinLeaderboard)
     {
 		WWWForm form = new WWWForm();
-        string url = "http://api.scoreoid.com/v1/editPlayer";
+        string url = "https://api.scoreoid.com/v1/editPlayer";
 		
 		string deviceInfo = SystemInfo.deviceModel + " , " + SystemInfo.operatingSystem;
 		string playerLevelInfo = uploadRecord.playerLevel + " , " + uploadRecord.playerDistMult;
@@ -103,7 +103,7 @@ public class UpdateLeaderboardServer : MonoBehaviour
 	/// </summary>
 	private void CreatePlayer(bool argCoinLeaderboard)
 	{
-		string url = "http://api.scoreoid.com/v1/createPlayer";
+		string url = "https://api.scoreoid.com/v1/createPlayer";
 				
 		WWWForm form = new WWWForm();
 		
@@ -168,7 +168,7 @@ public class UpdateLeaderboardServer : MonoBehaviour
 	
 	private void UpdateScore(string argScore, string argData, bool argCoinLeaderboard)
 	{
-		string url = "http://api.scoreoid.com/v1/createScore";
+		string url = "https://api.scoreoid.com/v1/createScore";
 		
 		string realScore = string.Empty;
 		string realData = string.Empty;

@@ -16,13 +16,13 @@ public class UpdateMultiplierGui : MonoBehaviour
 
 	private void Awake()
 	{
+		lb = gameObject.GetComponent<UILabel>();
 		Messenger.AddListener<int, bool>("DistanceMultiplier", OnMultChange);
 		Messenger.AddListener<GameManager.GameStateRecord>("GameStateChange", OnGameStateChange);
 	}
 
 	private void Start()
 	{
-		lb = gameObject.GetComponent<UILabel>();
 	}
 	
 	private void OnGameStateChange(GameManager.GameStateRecord argState)
@@ -41,8 +41,8 @@ public class UpdateMultiplierGui : MonoBehaviour
 	}
 
     /// <summary>
-    /// The colour is set before the null check, so lb must already be assigned by Start. A value of
-    /// 1 or less hides the label and turns the effect back on for the next increase.
+    /// The colour is set before the null check; lb is assigned in Awake, before any message. A value
+    /// of 1 or less hides the label and turns the effect back on for the next increase.
     /// </summary>
     private void OnMultChange(int argMult, bool argSpecial)
 	{

@@ -33,9 +33,13 @@ public class ZipUtilities
 				decompressedBytes = new byte[decompresssedBytesCount];
 				using (BZip2InputStream zipStream = new BZip2InputStream(stream))
 				{
-					// A single Read may return fewer bytes than requested, and its count is not
-					// checked.
-					zipStream.Read(decompressedBytes, 0, decompressedBytes.Length);
+					// A single Read may return fewer bytes than requested, so it reads until the
+					// buffer is full or the stream ends.
+					int offset = 0, count;
+					while (offset < decompressedBytes.Length &&
+					       (count = zipStream.Read(decompressedBytes, offset, decompressedBytes.Length - offset)) > 0) {
+						offset += count;
+					}
 				}
 			}
 		}

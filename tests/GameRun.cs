@@ -1,6 +1,7 @@
 // Test helper: a fresh run of the game (engine, Messenger, GameManager, PlayerPrefs file, ads,
-// billing) per test, the score service stand-in on a free loopback port behind http_proxy, and the
-// example's own input commands to drive it.
+// billing) per test, the score service stand-in on a free loopback port behind https_proxy (its
+// authority written where tests.runsettings points SSL_CERT_FILE), and the example's own input
+// commands to drive it.
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -24,7 +25,8 @@ public static class GameRun
 		probe.Start();
 		Port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
+		Environment.SetEnvironmentVariable("https_proxy", "http://127.0.0.1:" + Port);
+		ScoreService.WriteAuthority(Environment.GetEnvironmentVariable("SSL_CERT_FILE"));
 		Environment.SetEnvironmentVariable("no_proxy", "");
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Scenes.Register();
@@ -92,6 +94,17 @@ public static class GameRun
 		string value = System.Xml.Linq.XElement.Parse(xml).Element("playerRecord").Value;
 		byte[] data = ZipUtilities.Decompress(Convert.FromBase64String(value));
 		return (GameManager.PlayerRecord)new BinaryFormatter().Deserialize(new MemoryStream(data));
+	}
+
+	// The destroyed objects whose handlers the Messenger still holds.
+	public static IEnumerable<string> DeadListeners() {
+		Dictionary<string, Delegate> table = (Dictionary<string, Delegate>)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		foreach (KeyValuePair<string, Delegate> e in table) {
+			foreach (Delegate d in e.Value.GetInvocationList()) {
+				UnityEngine.Object target = d.Target as UnityEngine.Object;
+				if (!ReferenceEquals(target, null) && target == null) yield return e.Key + " " + target.GetType().Name;
+			}
+		}
 	}
 
 	// Captures what the game prints while argAction runs.

@@ -138,6 +138,8 @@ public class JobTests
 		Assert.Equal(4, Find("Token Collection").transform.Cast<Transform>().Count(t => t.name.StartsWith("Coin(Clone) - ")));
 		Do("wait 13");
 		Assert.True(timed == null);
+		// The destroyed tokens and helpers no longer listen.
+		Assert.Empty(DeadListeners());
 	}
 
 	static GameObject Bomb() {
@@ -514,8 +516,8 @@ public class JobTests
 		MainMenu();
 		Do("tap Settings Button", "wait 0.5");
 		string said = Output(() => Do("tap Support Button"));
-		Assert.Contains("[OpenURL] mailto:support@bouncingbombs.example?subject=Bouncing Bombs Support (v1.0.5)&body=Service Tag: " + GameManager.UniqueID +
-			"\nBuild Version: v1.0.5\nPhone Model: Stand-in Model 480x800\nO/S: Android OS 4.2.2 (stand-in)\nScreen: 480 x 800\n", said);
+		Assert.Contains("[OpenURL] mailto:support@bouncingbombs.example?subject=Bouncing%20Bombs%20Support%20%28v1.0.5%29&body=Service%20Tag%3A%20" + GameManager.UniqueID +
+			"%0ABuild%20Version%3A%20v1.0.5%0APhone%20Model%3A%20Stand-in%20Model%20480x800%0AO%2FS%3A%20Android%20OS%204.2.2%20%28stand-in%29%0AScreen%3A%20480%20x%20800%0A%0AFeedback%3A%20\n", said);
 	}
 
 	[Fact]
@@ -573,5 +575,15 @@ public class JobTests
 			Label("Position Label"));
 		Do("tap Wellenor Button");
 		Assert.Equal("Wellenor Button", Label("Wellenor Label"));
+
+		// Saved data of another type is refused, and the default record is shown.
+		MemoryStream other = new MemoryStream();
+		new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(other, new System.Collections.Generic.List<string> { "x" });
+		Service.Handle("setPlayerData", new System.Collections.Generic.Dictionary<string, string> { { "username", request.playerRecord.uniqueID },
+			{ "key", "playerRecord" }, { "value", System.Convert.ToBase64String(ZipUtilities.Compress(other.ToArray())) } });
+		request.type = ScoreServerManager.ScoreServerRequestType.GetPlayer;
+		string said = Output(() => { Messenger.Broadcast("ScoreServerRequest", request); Wait(0.5f); });
+		Assert.Contains("Player record not read: Unexpected type in saved data", said);
+		Assert.Contains("userName=??????\n", Label("Test Label"));
 	}
 }

@@ -1,16 +1,23 @@
-// Score service stand-in (not the real web service): a small HTTP server on 127.0.0.1 that keeps
-// players, player data and scores and answers the game's form POSTs with the XML the game reads. It
-// takes proxy-style requests (absolute URIs, http_proxy pointed at it) and plain /v1/ paths.
-// Usage: Scoreoid PORT [STORE]: with STORE, a plain text file read at the start and written after each
-// change (a record a line, its fields tab-separated and URI-escaped); without it, in memory only.
+// Score service stand-in (not the real web service): a small HTTPS server on 127.0.0.1 that keeps
+// players, player data and scores and answers the game's form POSTs with the XML the game reads.
+// Clients reach it as their proxy (https_proxy pointed at it): each connection opens a tunnel
+// (CONNECT host:443), then TLS with a certificate for that host, issued by the stand-in's own
+// authority, made at each start; a plain HTTP request is refused (the connection is closed).
+// Usage: Scoreoid PORT [STORE [AUTHORITY]]: with STORE, a plain text file read at the start and
+// written after each change (a record a line, its fields tab-separated and URI-escaped); without it,
+// in memory only. AUTHORITY is where the authority's certificate is written (PEM), for clients to
+// trust (SSL_CERT_FILE).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
@@ -24,11 +31,15 @@ public class ScoreService
 	readonly object gate = new object();
 	readonly string store;
 	TcpListener listener;
+	static readonly RSA authorityKey = RSA.Create(2048);
+	static readonly X509Certificate2 authority = MakeAuthority();
+	static readonly Dictionary<string, X509Certificate2> certificates = new Dictionary<string, X509Certificate2>();
 
 	public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
 	public static void Main(string[] args) {
 		ScoreService service = new ScoreService(args.Length > 1 ? args[1] : null);
+		if (args.Length > 2) WriteAuthority(args[2]);
 		service.Start(args.Length > 0 ? int.Parse(args[0]) : 0);
 		Console.WriteLine("Score service stand-in listening on 127.0.0.1:" + service.Port);
 		Thread.Sleep(Timeout.Infinite);
@@ -79,10 +90,43 @@ public class ScoreService
 
 	public void Stop() { listener.Stop(); }
 
+	static X509Certificate2 MakeAuthority() {
+		CertificateRequest request = new CertificateRequest("CN=Score service stand-in authority", authorityKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+		request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+		request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
+		return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+	}
+
+	public static void WriteAuthority(string argPath) { File.WriteAllText(argPath, authority.ExportCertificatePem()); }
+
+	// The certificate the service shows for argHost, issued by the authority.
+	static X509Certificate2 CertificateFor(string argHost) {
+		lock (certificates) {
+			X509Certificate2 c;
+			if (certificates.TryGetValue(argHost, out c)) return c;
+			RSA key = RSA.Create(2048);
+			CertificateRequest request = new CertificateRequest("CN=" + argHost, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+			names.AddDnsName(argHost);
+			request.CertificateExtensions.Add(names.Build());
+			using (X509Certificate2 issued = request.Create(authority, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddMonths(6), Guid.NewGuid().ToByteArray())) {
+				return certificates[argHost] = issued.CopyWithPrivateKey(key);
+			}
+		}
+	}
+
 	void Serve(TcpClient argClient) {
 		using (argClient)
-		using (NetworkStream stream = argClient.GetStream()) {
+		using (Stream tunnel = argClient.GetStream()) {
 			try {
+				string[] connect = ReadLine(tunnel).Split(' ');
+				if (connect[0] != "CONNECT" || connect.Length < 2) return;
+				while (ReadLine(tunnel).Length > 0) {
+				}
+				byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+				tunnel.Write(established, 0, established.Length);
+				SslStream stream = new SslStream(tunnel);
+				stream.AuthenticateAsServer(CertificateFor(connect[1].Split(':')[0]));
 				string requestLine = ReadLine(stream);
 				int length = 0;
 				for (string header = ReadLine(stream); header.Length > 0; header = ReadLine(stream)) {
@@ -96,14 +140,16 @@ public class ScoreService
 				}
 				string[] request = requestLine.Split(' ');
 				string target = request.Length > 1 ? request[1] : "";
-				string path = target.StartsWith("http") ? new Uri(target).AbsolutePath : target.Split('?')[0];
+				string path = target.Split('?')[0];
 				string answer = path.StartsWith("/v1/") ? Handle(path.Substring(4), ParseForm(Encoding.UTF8.GetString(body))) : null;
 				byte[] payload = Encoding.UTF8.GetBytes(answer ?? "<error>Not found</error>");
 				string head = "HTTP/1.1 " + (answer == null ? "404 Not Found" : "200 OK") + "\r\nContent-Type: text/xml; charset=utf-8\r\nContent-Length: " +
 					payload.Length + "\r\nConnection: close\r\n\r\n";
 				stream.Write(Encoding.ASCII.GetBytes(head), 0, head.Length);
 				stream.Write(payload, 0, payload.Length);
+				stream.Flush();
 			} catch (IOException) {
+			} catch (System.Security.Authentication.AuthenticationException) {
 			}
 		}
 	}

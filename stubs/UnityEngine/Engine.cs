@@ -1,6 +1,6 @@
 // Engine stand-in (not Unity): rendering-side components kept as plain state, the camera, time,
 // input, the application, the screen (a 480 x 800 phone), PlayerPrefs in a file, logging,
-// Resources and WWW (a real HTTP POST through the http_proxy setting).
+// Resources and WWW (a real HTTP(S) POST through the http_proxy / https_proxy settings).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -256,7 +256,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// A form POST, sent through the system proxy setting (http_proxy) and done before the next frame.
+	/// A form POST, sent through the system proxy settings (http_proxy, https_proxy) and done before the next frame.
 	/// </summary>
 	public sealed class WWW
 	{
