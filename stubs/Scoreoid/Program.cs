@@ -31,7 +31,6 @@ public class ScoreService
 	readonly object gate = new object();
 	readonly string store;
 	TcpListener listener;
-	static readonly RSA authorityKey = RSA.Create(2048);
 	static readonly X509Certificate2 authority = MakeAuthority();
 	static readonly Dictionary<string, X509Certificate2> certificates = new Dictionary<string, X509Certificate2>();
 
@@ -91,7 +90,7 @@ public class ScoreService
 	public void Stop() { listener.Stop(); }
 
 	static X509Certificate2 MakeAuthority() {
-		CertificateRequest request = new CertificateRequest("CN=Score service stand-in authority", authorityKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+		CertificateRequest request = new CertificateRequest("CN=Score service stand-in authority", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 		request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
 		request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
 		return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
