@@ -41,21 +41,21 @@ public class EquipmentButtonBehavior : MonoBehaviour {
 			buttonBackgroundColor = buttonBackground.GetComponent<UISlicedSprite>();
 		}
 		//Add Equipment button icon to the collection
-		Transform equipment1 = gameObject.transform.FindChild("MegaLife Icon Group");
-		if(equipment1 != null){
-			iconCollection.Add(GameManager.StoreItemType.MegaLifeExtender, equipment1);
+		Transform equipmentIcon = gameObject.transform.FindChild("MegaLife Icon Group");
+		if(equipmentIcon != null){
+			iconCollection.Add(GameManager.StoreItemType.MegaLifeExtender, equipmentIcon);
 		}
-		equipment1 = gameObject.transform.FindChild("Life Icon Group");
-		if(equipment1 != null){
-			iconCollection.Add(GameManager.StoreItemType.LifeExtender, equipment1);
+		equipmentIcon = gameObject.transform.FindChild("Life Icon Group");
+		if(equipmentIcon != null){
+			iconCollection.Add(GameManager.StoreItemType.LifeExtender, equipmentIcon);
 		}
-		equipment1 = gameObject.transform.FindChild("MegaDeath Icon Group");
-		if(equipment1 != null){
-			iconCollection.Add(GameManager.StoreItemType.MegaDeathKiller, equipment1);
+		equipmentIcon = gameObject.transform.FindChild("MegaDeath Icon Group");
+		if(equipmentIcon != null){
+			iconCollection.Add(GameManager.StoreItemType.MegaDeathKiller, equipmentIcon);
 		}
-		equipment1 = gameObject.transform.FindChild("Death Icon Group");
-		if(equipment1 != null){
-			iconCollection.Add(GameManager.StoreItemType.DeathKiller, equipment1);
+		equipmentIcon = gameObject.transform.FindChild("Death Icon Group");
+		if(equipmentIcon != null){
+			iconCollection.Add(GameManager.StoreItemType.DeathKiller, equipmentIcon);
 		}
 		//Turn off the icons until they are needed
 		foreach (KeyValuePair<GameManager.StoreItemType, Transform> kvp in iconCollection) {

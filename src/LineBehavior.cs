@@ -144,20 +144,20 @@ public class LineBehavior : MonoBehaviour {
 	}
 	
 	void CreatePrettyLine() {
-		LineRenderer cyto = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
+		LineRenderer lineRenderer = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
 		
 		//Check for start fading down...
 		if (deathDelay > 0f) {
 			// Alpha goes from 1.4 down to 0.4 as the delay runs out, e.g. half the delay left
 			// gives 0.9.
 			Color clr = new Color(0f,1f,0f,(deathDelay/deathDelayStart) + 0.4f);
-			cyto.SetColors(clr,clr);
+			lineRenderer.SetColors(clr,clr);
 		}		
 		
-		cyto.SetVertexCount(prettyLinePoints.Count);
+		lineRenderer.SetVertexCount(prettyLinePoints.Count);
 		int lcv = 0;
 		foreach(Vector3 v in prettyLinePoints) {
-			cyto.SetPosition(lcv,v);
+			lineRenderer.SetPosition(lcv,v);
 			lcv++;
 		}
 		

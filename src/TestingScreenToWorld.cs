@@ -47,16 +47,16 @@ public class TestingScreenToWorld : MonoBehaviour {
 		}
 		
 		if (screenToWorld.isChecked) {
-			Vector3 pos2 = Camera.main.ScreenToWorldPoint(inputPos);
-			posLabel.text += "World 1 Pos: " + pos2 + "\n";
+			Vector3 worldPos = Camera.main.ScreenToWorldPoint(inputPos);
+			posLabel.text += "World 1 Pos: " + worldPos + "\n";
 		}
 		
 		if (viewPortToWorld.isChecked) {
 			// Viewport z stays 0, so this gives the same result as the direct screen-to-world
 			// conversion.
 			pos = Camera.main.ScreenToViewportPoint(inputPos);
-			Vector3 pos2 = Camera.main.ViewportToWorldPoint(pos);
-			posLabel.text += "World 2 Pos: " + pos2;
+			Vector3 worldPos = Camera.main.ViewportToWorldPoint(pos);
+			posLabel.text += "World 2 Pos: " + worldPos;
 		}
 	} 
 }

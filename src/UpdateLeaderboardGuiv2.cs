@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System;
 
 /// <summary>
 /// Leaderboard panel: turns popup and checkbox choices into score requests and lays out the
@@ -387,11 +386,8 @@ public class UpdateLeaderboardGuiv2 : MonoBehaviour
 				nameString += ProfanityChecker.ProfaneCheck(l.userName);
 			}
 			
-			// The score goes into rankString and the rank into scoreString, and those two strings
-			// are then written to the opposite labels, so the score ends up in scoreL and the rank
-			// in rankL.
-			rankString += Convert.ToInt32(l.score).ToString("N0"); 
-			scoreString += l.rank; 
+			scoreString += l.score.ToString("N0"); 
+			rankString += l.rank; 
 			
 			if(l.uniqueID == playerRecord.uniqueID)
 			{
@@ -403,8 +399,8 @@ public class UpdateLeaderboardGuiv2 : MonoBehaviour
 			if((lit.nameL != null) && (lit.scoreL != null) && (lit.rankL != null))
 			{
 				lit.nameL.text += nameString + "\n";
-				lit.scoreL.text += rankString + "\n";
-				lit.rankL.text += scoreString + "\n";
+				lit.scoreL.text += scoreString + "\n";
+				lit.rankL.text += rankString + "\n";
 			}
 			
 			rank++;

@@ -5,35 +5,34 @@ public class WallPlacementBehavior : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		// Screen pixel (0,0) is the bottom-left corner, so despite the names "top" corners sit on
-		// the lower screen edge and "bot" corners on the upper one.
-		Vector3 topLeftScreenCoord 		= Camera.main.ScreenToWorldPoint (new Vector3(0, 0, 0));
-		Vector3 botLeftScreenCoord 		= Camera.main.ScreenToWorldPoint (new Vector3(0, localDim.y, 0));
-		Vector3 topRightScreenCoord 	= Camera.main.ScreenToWorldPoint (new Vector3(localDim.x, 0, 0));
-		Vector3 botRightScreenCoord 	= Camera.main.ScreenToWorldPoint (new Vector3(localDim.x, localDim.y, 0));
+		// Screen pixel (0,0) is the bottom-left corner.
+		Vector3 botLeftScreenCoord 		= Camera.main.ScreenToWorldPoint (new Vector3(0, 0, 0));
+		Vector3 topLeftScreenCoord 		= Camera.main.ScreenToWorldPoint (new Vector3(0, localDim.y, 0));
+		Vector3 botRightScreenCoord 	= Camera.main.ScreenToWorldPoint (new Vector3(localDim.x, 0, 0));
+		Vector3 topRightScreenCoord 	= Camera.main.ScreenToWorldPoint (new Vector3(localDim.x, localDim.y, 0));
 
 		// Midpoint between opposite corners gives the world-space centre, used as the horizontal
 		// wall's x and the vertical wall's y.
-		float topBotWidth	= Mathf.Lerp (topLeftScreenCoord.x, botRightScreenCoord.x, 0.5f);
-		float leftRightHeight 	= Mathf.Lerp (topLeftScreenCoord.y, botRightScreenCoord.y, 0.5f);
+		float topBotWidth	= Mathf.Lerp (botLeftScreenCoord.x, topRightScreenCoord.x, 0.5f);
+		float leftRightHeight 	= Mathf.Lerp (botLeftScreenCoord.y, topRightScreenCoord.y, 0.5f);
 
 
 		// Positioning the left wall
 		Vector3 leftPos = left.transform.position;
-		Vector3 leftSize= new Vector3(leftRightWidth, Vector3.Distance(topLeftScreenCoord, botLeftScreenCoord), zScale);
+		Vector3 leftSize= new Vector3(leftRightWidth, Vector3.Distance(botLeftScreenCoord, topLeftScreenCoord), zScale);
 		left.transform.localScale = leftSize;
 		// Shift outward by half the width so the wall's inner face lines up with the screen edge
 		// instead of straddling it.
-		leftPos.x = topLeftScreenCoord.x - left.transform.localScale.x/2;
+		leftPos.x = botLeftScreenCoord.x - left.transform.localScale.x/2;
 		leftPos.y = leftRightHeight;
 		leftPos.z = zPosition;
 		left.transform.position = leftPos;
 
 		// Positioning the right wall
 		Vector3 rightPos = right.transform.position;
-		Vector3 rightSize= new Vector3(leftRightWidth, Vector3.Distance(topRightScreenCoord, botRightScreenCoord), zScale);
+		Vector3 rightSize= new Vector3(leftRightWidth, Vector3.Distance(botRightScreenCoord, topRightScreenCoord), zScale);
 		right.transform.localScale = rightSize;
-		rightPos.x = topRightScreenCoord.x + right.transform.localScale.x/2;
+		rightPos.x = botRightScreenCoord.x + right.transform.localScale.x/2;
 		rightPos.y = leftRightHeight;
 		rightPos.z = zPosition;
 		right.transform.position = rightPos;
@@ -41,24 +40,22 @@ public class WallPlacementBehavior : MonoBehaviour {
 
 		// Positioning the top wall
 		Vector3 topPos = top.transform.position;
-		Vector3 topSize= new Vector3(Vector3.Distance(botLeftScreenCoord, botRightScreenCoord), topBotHeight, zScale);
+		Vector3 topSize= new Vector3(Vector3.Distance(topLeftScreenCoord, topRightScreenCoord), topBotHeight, zScale);
 		top.transform.localScale = topSize;
 		topPos.x = topBotWidth;
-		// The "top" wall is placed above botLeft, which is the upper screen edge, offset outward
-		// by half its height.
-		topPos.y = botLeftScreenCoord.y + top.transform.localScale.y/2;
+		// The top wall is placed above the upper screen edge, offset outward by half its height.
+		topPos.y = topLeftScreenCoord.y + top.transform.localScale.y/2;
 		topPos.z = zPosition;
 		top.transform.position = topPos;
 
 
 		// Positioning the bottom wall
 		Vector3 botPos = bottom.transform.position;
-		Vector3 botSize= new Vector3(Vector3.Distance(topLeftScreenCoord, topRightScreenCoord), topBotHeight, zScale);
+		Vector3 botSize= new Vector3(Vector3.Distance(botLeftScreenCoord, botRightScreenCoord), topBotHeight, zScale);
 		bottom.transform.localScale = botSize;
 		botPos.x = topBotWidth;
-		// The "bottom" wall sits below the lower screen edge, using the same half-thickness
-		// offset.
-		botPos.y = topLeftScreenCoord.y-bottom.transform.localScale.y/2f;
+		// The bottom wall sits below the lower screen edge, using the same half-thickness offset.
+		botPos.y = botLeftScreenCoord.y-bottom.transform.localScale.y/2f;
 		botPos.z = zPosition;
 		bottom.transform.position = botPos;
 
