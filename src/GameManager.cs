@@ -1261,11 +1261,11 @@ rateGameReminderCount={20}",
         // Do we have a player record?
         if (PlayerPrefs.HasKey ("PlayerRecord")) {
             // HasKey has already been checked, so the null default is not reached in practice.
-            string tePlayerRecord = PlayerPrefs.GetString ("PlayerRecord", null);
+            string savedPlayerRecord = PlayerPrefs.GetString ("PlayerRecord", null);
 
             // If the stored data contains a type the binder does not allow, this call throws and
             // the rest of loading does not run.
-            playerRecord = LoadSerializedPlayerRecord (tePlayerRecord);
+            playerRecord = LoadSerializedPlayerRecord (savedPlayerRecord);
 
             // Update version info in record for current version
             playerRecord.versionInfo = versionInfo;
@@ -1278,7 +1278,7 @@ rateGameReminderCount={20}",
         audioStatus = System.Convert.ToBoolean (PlayerPrefs.GetInt ("AudioStatus", System.Convert.ToInt32 (true)));
 
         // Load Item
-        equippedItem = (StoreItemType)(int)System.Enum.ToObject (typeof(StoreItemType), PlayerPrefs.GetInt ("EquippedItem", (int)StoreItemType.None));
+        equippedItem = (StoreItemType)System.Enum.ToObject (typeof(StoreItemType), PlayerPrefs.GetInt ("EquippedItem", (int)StoreItemType.None));
         // When the keys are missing (first run or after a reset), there is no item, the quantity
         // is 0 and the cooldown is 0.
         equippedItemQuantity = PlayerPrefs.GetInt ("EquippedItemQuantity", 0);

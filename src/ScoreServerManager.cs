@@ -106,11 +106,11 @@ public class ScoreServerManager : MonoBehaviour {
 		GameManager.PlayerRecord retVal;
 		if(!string.IsNullOrEmpty(argSerializedPlayerRecord)) {
 			/* Change to bytes... */
-			byte[] encryptedBytes = Convert.FromBase64String(argSerializedPlayerRecord);
+			byte[] compressedBytes = Convert.FromBase64String(argSerializedPlayerRecord);
  
  
 			/* Decomporess */
-			byte[] orgBytes = ZipUtilities.Decompress(encryptedBytes);
+			byte[] orgBytes = ZipUtilities.Decompress(compressedBytes);
  
  
 			/* Deserialize */
@@ -290,8 +290,8 @@ public class ScoreServerManager : MonoBehaviour {
 					retVal = DateTime.UtcNow.Year.ToString("D4") + "-" + DateTime.UtcNow.Month.ToString("D2") + "-" + DateTime.UtcNow.Day.ToString("D2");
 					break; 
 			case GameManager.LeaderboardTime.Weekly:
-				DateTime NewYear = System.DateTime.UtcNow.AddDays(-7);
-				retVal = NewYear.Year.ToString ("D4") + "-" + NewYear.Month.ToString ("D2") + "-" + NewYear.Day.ToString ("D2");
+				DateTime weekAgo = System.DateTime.UtcNow.AddDays(-7);
+				retVal = weekAgo.Year.ToString ("D4") + "-" + weekAgo.Month.ToString ("D2") + "-" + weekAgo.Day.ToString ("D2");
 				break;
 		
 		}
@@ -307,11 +307,10 @@ public class ScoreServerManager : MonoBehaviour {
 	private string ReadXMLField(string argXML, string argField) {
 		
 		string retVal = string.Empty;
-		string body = argXML;
 	
 		
 		/* http://msdn.microsoft.com/en-us/library/system.xml.xmltextreader.aspx */
-		using(var textReader = new System.IO.StringReader( body))
+		using(var textReader = new System.IO.StringReader( argXML))
 		using(var xmlReader = System.Xml.XmlReader.Create(textReader))
 		{
 			if(xmlReader.ReadToFollowing( argField))
@@ -493,7 +492,7 @@ public class ScoreServerManager : MonoBehaviour {
 		 * Then we need to pull the player rank and display
 		 * based on that.
 		 */
-		if ((int)argRequest.leaderboardRecord.type == (int)GameManager.LeaderboardType.YourRank) {		   
+		if (argRequest.leaderboardRecord.type == GameManager.LeaderboardType.YourRank) {		   
 
 			/* In this case we need to get the player rank dictionary */
 			yield return StartCoroutine(GetPlayerRank(argRequest));

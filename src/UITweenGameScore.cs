@@ -83,7 +83,7 @@ public class UITweenGameScore : MonoBehaviour {
 			animatingScore = true;
 			distTween.Reset();
 			distTween.from = new Vector3(origDist, 0, 0);
-			distTween.to = new Vector3(origDist + (scoreMult*origCoins), (float)origCoins, 0);
+			distTween.to = new Vector3(origDist + (scoreMult*origCoins), origCoins, 0);
 			// Runs even while the game is paused with time scale zero.
 			distTween.ignoreTimeScale = true;
 			distTween.duration = 1.5f;

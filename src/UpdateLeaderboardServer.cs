@@ -234,9 +234,8 @@ public class UpdateLeaderboardServer : MonoBehaviour
 	private bool RequestWasSuccessful(string argXML)
 	{
 		bool wasSuccesful = false;
-		string xml = argXML;
 		
-		using(XmlReader reader = XmlReader.Create(new StringReader(xml)))
+		using(XmlReader reader = XmlReader.Create(new StringReader(argXML)))
 		{
 
 			//first test to see the player was created or updated.
