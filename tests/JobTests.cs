@@ -1,4 +1,4 @@
-// One short test a job (J1-J20 of the scope), each run through the example's scenes as a user
+// One short test a job of the game, each run through the example's scenes as a user
 // would drive them, checking what the user would see.
 using System.IO;
 using System.Linq;
@@ -9,7 +9,7 @@ using static GameRun;
 public class JobTests
 {
 	[Fact]
-	public void J1_Start_SplashLoadingThenFirstTimeOrMainMenu() {
+	public void Start_SplashLoadingThenFirstTimeOrMainMenu() {
 		Fresh();
 		Load("Splash", 3.4f);
 		Assert.Equal("Splash", Application.loadedLevelName);
@@ -31,7 +31,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_PlayerName_RefusedThenSavedAndSentToTheScoreService() {
+	public void PlayerName_RefusedThenSavedAndSentToTheScoreService() {
 		Fresh();
 		Load("Main", 3.5f);
 		Do("type First Time Input", "type First Time Input Bo?b");
@@ -48,7 +48,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_Round_NormalAndHard() {
+	public void Round_NormalAndHard() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button", "wait 2");
@@ -75,7 +75,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_Barriers_SwipeMakesAFadingLineOfSegments() {
+	public void Barriers_SwipeMakesAFadingLineOfSegments() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button", "wait 0.5");
@@ -91,7 +91,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_Pickups_CoinHealthAndCloseCall() {
+	public void Pickups_CoinHealthAndCloseCall() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button");
@@ -115,7 +115,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_Pickups_MegaCubeHelpersSpawnersAndTimedTokens() {
+	public void Pickups_MegaCubeHelpersSpawnersAndTimedTokens() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button");
@@ -163,7 +163,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J6_GameOver_ScoreTotalsPanelAndUploads() {
+	public void GameOver_ScoreTotalsPanelAndUploads() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button", "wait 1");
@@ -194,7 +194,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_PauseResumeQuit_EscapeAndBackground() {
+	public void PauseResumeQuit_EscapeAndBackground() {
 		Fresh();
 		MainMenu();
 		Do("tap Normal Button", "wait 0.5", "tap Pause Button", "wait 0.5");
@@ -228,7 +228,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J8_Menus_EachButtonSlidesItsPanelIn() {
+	public void Menus_EachButtonSlidesItsPanelIn() {
 		Fresh();
 		MainMenu();
 		string[,] menus = {
@@ -250,7 +250,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J9_PlayerStats_PanelAndMainMenu() {
+	public void PlayerStats_PanelAndMainMenu() {
 		Fresh();
 		MainMenu();
 		Rounds.Finish(argCoins: 10, argDistance: 100f);
@@ -268,7 +268,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J10_EquipmentStore_BuyEquipSaved() {
+	public void EquipmentStore_BuyEquipSaved() {
 		Fresh();
 		MainMenu();
 		Do("tap Equipment Button", "wait 0.5", "tap Life Extender Buy Button");
@@ -297,7 +297,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J11_EquipmentInARound_HealAndKillSkull() {
+	public void EquipmentInARound_HealAndKillSkull() {
 		Fresh();
 		MainMenu();
 		Rounds.Finish(argCoins: 200);
@@ -327,7 +327,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J12_DistanceMultiplier_PriceCapAndUse() {
+	public void DistanceMultiplier_PriceCapAndUse() {
 		Fresh();
 		MainMenu();
 		Do("tap Equipment Button", "wait 0.5");
@@ -350,7 +350,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J13_Backgrounds_LevelLockEquipAndPreview() {
+	public void Backgrounds_LevelLockEquipAndPreview() {
 		Fresh();
 		MainMenu();
 		Rounds.Finish(argCoins: 300);
@@ -390,7 +390,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J14_Leaderboard_TypesRanksOwnRowFilterAndFailures() {
+	public void Leaderboard_TypesRanksOwnRowFilterAndFailures() {
 		Fresh();
 		MainMenu();
 		for (int i = 1; i <= 14; i++) SeedPlayer("id" + i, i == 3 ? "Shitake" : "Player" + i, 1000 * i);
@@ -429,7 +429,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J15_Settings_AudioResetAndDebug() {
+	public void Settings_AudioResetAndDebug() {
 		Fresh();
 		MainMenu();
 		Rounds.Finish(argCoins: 60);
@@ -460,7 +460,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J16_RateReminder_AfterSixteenGamesAndAnswers() {
+	public void RateReminder_AfterSixteenGamesAndAnswers() {
 		Fresh();
 		MainMenu();
 		for (int i = 0; i < 16; i++) Rounds.Finish();
@@ -483,7 +483,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J17_DonationsAndAds_UnpaidStandInKeepsAds() {
+	public void DonationsAndAds_UnpaidStandInKeepsAds() {
 		Fresh();
 		MainMenu();
 		Assert.Equal("SMART_BANNER", AdMobUnityPlugin.banner);
@@ -511,7 +511,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J18_ContactSupport_MailtoLink() {
+	public void ContactSupport_MailtoLink() {
 		Fresh();
 		MainMenu();
 		Do("tap Settings Button", "wait 0.5");
@@ -521,7 +521,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J19_SavedRecord_RestartMigrationAndRefusal() {
+	public void SavedRecord_RestartMigrationAndRefusal() {
 		Fresh();
 		MainMenu();
 		Rounds.Finish(argCoins: 33);
@@ -557,7 +557,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J20_TestScene_PlayerRecordDragReadoutAndButton() {
+	public void TestScene_PlayerRecordDragReadoutAndButton() {
 		Fresh();
 		Load("Test", 0.1f);
 		ScoreServerManager.ScoreServerRequest request = default(ScoreServerManager.ScoreServerRequest);
